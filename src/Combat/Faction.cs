@@ -1,0 +1,11 @@
+namespace BrateRex.Combat
+{
+    /// <summary>
+    /// Сторона юнита: дракон или враги.
+    /// </summary>
+    public enum Faction
+    {
+        Dragon,
+        Enemy
+    }
+}
