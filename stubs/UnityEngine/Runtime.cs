@@ -38,7 +38,6 @@ public static class Time
     {
         s_time = s_unscaledTime = s_levelTime = 0;
         s_deltaTime = s_unscaledDeltaTime = 0f;
-        s_frameCount = 0;
         s_timeScale = 1f;
     }
 }
