@@ -333,7 +333,7 @@ namespace BrateRex.Example
         }
 
         /// <summary>Sets a serialized field, or the backing field of a [field: SerializeField] property.</summary>
-        private static void Set(object target, string name, object value)
+        public static void Set(object target, string name, object value)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
