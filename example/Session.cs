@@ -1,5 +1,6 @@
 // One player's session: runs the typed commands of shared/JOBS.md against the stand-in engine.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -101,32 +102,25 @@ namespace BrateRex.Example
         }
 
         /// <summary>The active object with this name, or null.</summary>
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject root in Host.Roots)
-            {
-                Transform found = FindIn(root.transform, name);
-                if (found != null)
-                    return found.gameObject;
-            }
+        public static GameObject Find(string name) => All(name).FirstOrDefault();
 
-            return null;
+        /// <summary>Every active object with this name, in hierarchy order.</summary>
+        public static List<GameObject> All(string name)
+        {
+            var found = new List<GameObject>();
+            foreach (GameObject root in Host.Roots)
+                Collect(root.transform, name, found);
+            return found;
         }
 
-        private static Transform FindIn(Transform t, string name)
+        private static void Collect(Transform t, string name, List<GameObject> found)
         {
             if (!t.gameObject.activeInHierarchy)
-                return null;
+                return;
             if (t.name == name)
-                return t;
+                found.Add(t.gameObject);
             for (int i = 0; i < t.childCount; i++)
-            {
-                Transform found = FindIn(t.GetChild(i), name);
-                if (found != null)
-                    return found;
-            }
-
-            return null;
+                Collect(t.GetChild(i), name, found);
         }
 
         /// <summary>True when no part of the object's hierarchy is scaled to nothing (a shrunk panel is not seen).</summary>

@@ -227,13 +227,6 @@ internal static class Engine
         if (!Object.Alive(original))
             throw new ArgumentException("The Object you want to instantiate is null.");
         var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-        if (original is ScriptableObject so)
-        {
-            ScriptableObject copy = ScriptableObject.CreateInstance(so.GetType());
-            CopyFields(so, copy, map);
-            copy.name = so.name + "(Clone)";
-            return (T)(Object)copy;
-        }
         GameObject src = original as GameObject ?? (original as Component)?.gameObject;
         if (src == null)
             throw new ArgumentException("Cannot instantiate " + original.GetType().Name);

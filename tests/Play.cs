@@ -39,24 +39,7 @@ namespace BrateRex.Tests
 
         public static CoinCounter Counter => Get<CoinCounter>("CoinCounter");
 
-        /// <summary>Every active object with this name.</summary>
-        public static List<GameObject> All(string name)
-        {
-            var found = new List<GameObject>();
-            foreach (GameObject root in Host.Roots)
-                Collect(root.transform, name, found);
-            return found;
-        }
-
-        private static void Collect(Transform t, string name, List<GameObject> found)
-        {
-            if (!t.gameObject.activeInHierarchy)
-                return;
-            if (t.name == name)
-                found.Add(t.gameObject);
-            for (int i = 0; i < t.childCount; i++)
-                Collect(t.GetChild(i), name, found);
-        }
+        public static List<GameObject> All(string name) => Session.All(name);
 
         public static List<GameObject> Knights() => All("Knight(Clone)");
 
