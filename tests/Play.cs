@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using BrateRex.Example;
 using BrateRex.Loot;
 using TMPro;
