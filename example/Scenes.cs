@@ -197,6 +197,7 @@ namespace BrateRex.Example
             Button destroyAll = MakeButton("DestroyAllButton", magicPanel.transform);
             Add<DestroyAllButton>(destroyAll.gameObject, ("_button", destroyAll), ("_coinCounter", counter),
                 ("_goldChannel", gold), ("_ending", endingController));
+            magicPanel.transform.Find("MagicColumnLockOverlay").SetAsLastSibling();
 
             GameObject death = Obj("DeathScreen");
             Add<DeathScreen>(death, ("_gameController", controller), ("_deathImage", Obj("DeathImage", death.transform).AddComponent<Image>()));
@@ -226,10 +227,11 @@ namespace BrateRex.Example
             Sprite(outline, "outline");
             Add<HoverOutlineToggle>(go, ("_outlineObject", outline));
 
+            // The panel and its lock overlay share one screen rectangle; the overlay, its last child, is drawn over the skill buttons.
             GameObject panel = Obj(building + "Panel", go.transform);
             Host.SetScreenRect(panel.AddComponent<Image>(), x + 1.5f, y - 1.25f, 4f, 2.5f);
             GameObject overlay = Obj(building + "LockOverlay", panel.transform);
-            overlay.AddComponent<Image>();
+            Host.SetScreenRect(overlay.AddComponent<Image>(), x + 1.5f, y - 1.25f, 4f, 2.5f);
             Button unlock = MakeButton(building + "UnlockButton", overlay.transform);
             Add<BuildingSkillPanelUnlock>(unlock.gameObject, ("_stats", stats), ("_building", building), ("_lockOverlay", overlay),
                 ("_unlockButton", unlock), ("_priceLabel", Label(building + "UnlockPrice", overlay.transform)),
@@ -245,6 +247,7 @@ namespace BrateRex.Example
             Add<HoverPopupInputSystem>(go, ("_tooltipWindow", panel), ("_hoverCollider", box),
                 ("_targetUiWindow", panel.AddComponent<TargetUiWindow2D>()),
                 ("_pointerPositionAction", InputActionReference.Create(point)), ("_clickAction", InputActionReference.Create(click)));
+            overlay.transform.SetAsLastSibling();
             return panel;
         }
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -44,11 +45,18 @@ namespace BrateRex.Example
             if (words.Length == 0)
                 return true;
 
+            string usage = Usage(words);
+            if (usage != null)
+            {
+                _out.WriteLine(usage);
+                return true;
+            }
+
             string arg = string.Join(" ", words.Skip(1));
             switch (words[0])
             {
                 case "click":
-                    WithVisible(arg, go => { Host.PointerClick(go); return "clicked " + arg; });
+                    WithVisible(arg, Click);
                     break;
                 case "hover":
                     WithVisible(arg, go =>
@@ -133,6 +141,42 @@ namespace BrateRex.Example
             }
 
             return true;
+        }
+
+        // The line naming the command and what it takes when an argument is missing or not a number; null when all are there.
+        private static string Usage(string[] words)
+        {
+            bool Number(int index) => index < words.Length && float.TryParse(words[index], NumberStyles.Float, Inv, out _);
+            switch (words[0])
+            {
+                case "click":
+                case "hover":
+                    return words.Length > 1 ? null : words[0] + " takes an object's name: " + words[0] + " NAME";
+                case "mouse":
+                case "press":
+                    return Number(1) && Number(2) ? null : words[0] + " takes two numbers: " + words[0] + " X Y";
+                case "wait":
+                    return Number(1) ? null : "wait takes a number of seconds: wait S";
+                default:
+                    return null;
+            }
+        }
+
+        // As Unity's EventSystem: the click aims at the object's screen rectangle (or its parent's) and reaches it only when
+        // the topmost raycast target there is the object or one of its parents. A frame runs after it, as after a player's click.
+        private static string Click(GameObject go)
+        {
+            if (Host.ScreenPoint(go) is Vector2 point)
+            {
+                var hits = new List<RaycastResult>();
+                EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = point }, hits);
+                if (hits.Count > 0 && !go.transform.IsChildOf(hits[0].gameObject.transform))
+                    return go.name + " is covered by " + hits[0].gameObject.name + "; the click does not reach it";
+            }
+
+            Host.PointerClick(go);
+            Host.Frame(FrameSeconds);
+            return "clicked " + go.name;
         }
 
         private void WithVisible(string name, Func<GameObject, string> act)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems: EventSystem.RaycastAll over host-given Image rectangles, pointer data, EventTrigger.
+// Stand-in for UnityEngine.EventSystems: EventSystem.RaycastAll over host-given Image rectangles, topmost first, pointer data, EventTrigger.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -77,23 +77,25 @@ public class EventSystem : UIBehaviour
             current = null;
     }
 
+    // Hits in drawing order reversed: the object drawn last (later in the hierarchy) is topmost and comes first, as in Unity.
     public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
     {
         raycastResults.Clear();
-        Vector2 p = eventData.position;
-        foreach (Component c in Engine.All)
-        {
-            if (!(c is Image img) || !img.enabled || !img.raycastTarget || img._screenRect == null || !img._go.Live)
-                continue;
-            float[] r = img._screenRect;
-            if (p.x < r[0] || p.x > r[0] + r[2] || p.y < r[1] || p.y > r[1] + r[3])
-                continue;
-            bool visible = true;
-            for (Transform t = img.transform; t != null && visible; t = t._parent)
-                visible = t.localScale.x != 0f && t.localScale.y != 0f;
-            if (visible)
-                raycastResults.Add(new RaycastResult { gameObject = img.gameObject });
-        }
+        foreach (GameObject root in Host.Roots)
+            Hit(root.transform, eventData.position, raycastResults);
+        raycastResults.Reverse();
+    }
+
+    private static void Hit(Transform t, Vector2 p, List<RaycastResult> hits)
+    {
+        if (!t._go.Live || t.localScale.x == 0f || t.localScale.y == 0f)
+            return;
+        Image img = t.GetComponent<Image>();
+        if (img != null && img.enabled && img.raycastTarget && img._screenRect is float[] r
+            && p.x >= r[0] && p.x <= r[0] + r[2] && p.y >= r[1] && p.y <= r[1] + r[3])
+            hits.Add(new RaycastResult { gameObject = t.gameObject });
+        foreach (Transform child in t._children)
+            Hit(child, p, hits);
     }
 }
 

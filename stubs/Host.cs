@@ -51,6 +51,15 @@ public static class Host
     public static void SetScreenRect(Image image, float x, float y, float width, float height)
         => image._screenRect = new[] { x, y, width, height };
 
+    // The centre of the nearest host-given screen rectangle on the object or its parents; null when none has one.
+    public static Vector2? ScreenPoint(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t._parent)
+            if (t.GetComponent<Image>()?._screenRect is float[] r)
+                return new Vector2(r[0] + r[2] / 2f, r[1] + r[3] / 2f);
+        return null;
+    }
+
     public static void MoveMouse(Vector2 screenPosition) => Mouse.current.position._value = screenPosition;
 
     public static void PerformClickAction()

@@ -156,11 +156,17 @@ namespace BrateRex.Tests
         [Fact]
         public void MagicColumnUnlockPaysHidesTheLockAndLightsTheFire()
         {
-            var play = new Play().EarnGold(40).Do("press -7 -3", "wait 0.3");
+            var play = new Play().EarnGold(50).Do("press -7 -3", "wait 0.3");
             int gold = Counter.Count;
+            play.Do("click FireDamageUpgrade");
+            Assert.Equal(gold, Counter.Count);
+            Assert.Equal("Lv. 0", Text("FireDamageLevel"));
             play.Do("click MagicColumnUnlockButton");
             Assert.Equal(gold - 40, Counter.Count);
             Assert.Null(Find("MagicColumnLockOverlay"));
+            play.Do("click FireDamageUpgrade");
+            Assert.Equal(gold - 50, Counter.Count);
+            Assert.Equal("Lv. 1", Text("FireDamageLevel"));
 
             play.Until(() => Knights().Any(k => k.transform.position.x > 8.5f), 4f);
             Health walker = Knights().First(k => k.transform.position.x > 8.5f).GetComponent<Health>();
@@ -187,7 +193,7 @@ namespace BrateRex.Tests
         [Fact]
         public void DestroyAllStopsTheGamePlaysTheSlidesAndReturnsToTheMenu()
         {
-            var play = new Play().EarnGold(150).Do("press -7 -3", "wait 0.3");
+            var play = new Play().EarnGold(190).Do("press -7 -3", "wait 0.3", "click MagicColumnUnlockButton");
             int gold = Counter.Count;
             play.Do("click DestroyAllButton", "wait 0.25");
             Assert.Equal(gold - 150, Counter.Count);

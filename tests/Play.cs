@@ -20,7 +20,7 @@ namespace BrateRex.Tests
         {
             _session.Start();
             if (inGame)
-                Do("click StartButton", "wait 0.0167");
+                Do("click StartButton");
         }
 
         public Play Do(params string[] lines)

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using BrateRex.Core.Events;
 using BrateRex.Core.Pooling;
@@ -111,6 +113,18 @@ namespace BrateRex.Tests
             Assert.False(controller.IsGameOver);
             Assert.Equal(1f, Time.timeScale);
             Assert.Null(Find("DeathImage"));
+        }
+
+        [Fact]
+        public void MistypedCommandNamesWhatItTakesAndTheSessionGoesOn()
+        {
+            var output = new StringWriter();
+            var session = new Session(output);
+            session.Start();
+            foreach (string line in new[] { "mouse 1", "wait x", "click", "click StartButton" })
+                Assert.True(session.Run(line));
+            Assert.Equal(new[] { "loaded StartMenu", "mouse takes two numbers: mouse X Y", "wait takes a number of seconds: wait S",
+                "click takes an object's name: click NAME", "clicked StartButton" }, output.ToString().Split(Environment.NewLine).SkipLast(1));
         }
 
         [Fact]

@@ -78,6 +78,12 @@ public class Transform : Component
         return current;
     }
 
+    public void SetAsLastSibling()
+    {
+        if (_parent != null && _parent._children.Remove(this))
+            _parent._children.Add(this);
+    }
+
     public bool IsChildOf(Transform parent)
     {
         for (Transform t = this; t != null; t = t._parent)
