@@ -228,10 +228,11 @@ namespace BrateRex.Example
             Add<HoverOutlineToggle>(go, ("_outlineObject", outline));
 
             // The panel and its lock overlay share one screen rectangle; the overlay, its last child, is drawn over the skill buttons.
+            void OnPanelRect(GameObject ui) => Host.SetScreenRect(ui.AddComponent<Image>(), x + 1.5f, y - 1.25f, 4f, 2.5f);
             GameObject panel = Obj(building + "Panel", go.transform);
-            Host.SetScreenRect(panel.AddComponent<Image>(), x + 1.5f, y - 1.25f, 4f, 2.5f);
+            OnPanelRect(panel);
             GameObject overlay = Obj(building + "LockOverlay", panel.transform);
-            Host.SetScreenRect(overlay.AddComponent<Image>(), x + 1.5f, y - 1.25f, 4f, 2.5f);
+            OnPanelRect(overlay);
             Button unlock = MakeButton(building + "UnlockButton", overlay.transform);
             Add<BuildingSkillPanelUnlock>(unlock.gameObject, ("_stats", stats), ("_building", building), ("_lockOverlay", overlay),
                 ("_unlockButton", unlock), ("_priceLabel", Label(building + "UnlockPrice", overlay.transform)),
