@@ -4,6 +4,7 @@ using BrateRex.Game;
 using BrateRex.Loot;
 using BrateRex.Units.Dragon;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -28,6 +29,16 @@ namespace BrateRex.Tests
             play.Do("click BackButton", "hover StartButton", "wait 0.3");
             Assert.True(Get<Button>("StartButton").interactable);
             Assert.Equal(1.1f, ScaleOf("StartButton"), 2);
+
+            // A button that already carries an EventTrigger entry grows on hover all the same.
+            var menu = new GameObject("SoundMenu");
+            var sound = new GameObject("SoundButton");
+            sound.transform.SetParent(menu.transform);
+            sound.AddComponent<Button>();
+            sound.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
+            menu.AddComponent<Title.Title>();
+            play.Do("hover SoundButton", "wait 0.3");
+            Assert.Equal(1.1f, ScaleOf("SoundButton"), 2);
 
             play.Do("click ExitButton");
             Assert.True(Host.QuitRequested);
@@ -148,6 +159,12 @@ namespace BrateRex.Tests
             play.Do("hover PauseButton");
             Assert.Null(Find("CultistsOutline"));
             Assert.Equal("pause_hover", Get<Image>("PauseButton").sprite.name);
+
+            // With one building switched off, the others still answer the shared click.
+            Find("Cultists").SetActive(false);
+            play.Do("press -7 0", "wait 0.3");
+            Assert.Equal(1f, ScaleOf("DragonStatuePanel"));
+            play.Do("press 6 4", "wait 0.3");
 
             play.Do("click PauseButton", "press -7 0", "wait 0.3");
             Assert.Equal(0f, ScaleOf("DragonStatuePanel"));

@@ -138,14 +138,15 @@ namespace BrateRex.Title
         private void AddHoverEffect(Button button)
         {
             Vector3 originalScale = button.transform.localScale;
-            var trigger = button.GetComponent<EventTrigger>() ?? button.gameObject.AddComponent<EventTrigger>();
+            var trigger = button.GetComponent<EventTrigger>();
+            if (trigger == null) trigger = button.gameObject.AddComponent<EventTrigger>();
 
             trigger.triggers.Add(new EventTrigger.Entry
             {
                 eventID = EventTriggerType.PointerEnter,
                 callback = new EventTrigger.TriggerEvent()
             });
-            trigger.triggers[0].callback.AddListener((_) =>
+            trigger.triggers[trigger.triggers.Count - 1].callback.AddListener((_) =>
             {
                 if (button != null && button.interactable)
                     button.transform.DOScale(originalScale * 1.1f, 0.2f).SetEase(Ease.OutBack).SetLink(button.gameObject);
@@ -156,7 +157,7 @@ namespace BrateRex.Title
                 eventID = EventTriggerType.PointerExit,
                 callback = new EventTrigger.TriggerEvent()
             });
-            trigger.triggers[1].callback.AddListener((_) =>
+            trigger.triggers[trigger.triggers.Count - 1].callback.AddListener((_) =>
             {
                 if (button != null)
                     button.transform.DOScale(originalScale, 0.2f).SetEase(Ease.OutBack).SetLink(button.gameObject);
@@ -166,14 +167,15 @@ namespace BrateRex.Title
         private void AddClickEffectDirect(Button button)
         {
             Vector3 originalScale = button.transform.localScale;
-            var trigger = button.GetComponent<EventTrigger>() ?? button.gameObject.AddComponent<EventTrigger>();
+            var trigger = button.GetComponent<EventTrigger>();
+            if (trigger == null) trigger = button.gameObject.AddComponent<EventTrigger>();
 
             trigger.triggers.Add(new EventTrigger.Entry
             {
                 eventID = EventTriggerType.PointerClick,
                 callback = new EventTrigger.TriggerEvent()
             });
-            trigger.triggers[2].callback.AddListener((_) =>
+            trigger.triggers[trigger.triggers.Count - 1].callback.AddListener((_) =>
             {
                 if (button == null || !button.interactable) return;
 

@@ -38,6 +38,11 @@ namespace BrateRex.UI
             _panels.Remove(panel);
         }
 
+        /// <summary>
+        /// True while at least one panel is registered.
+        /// </summary>
+        public static bool HasPanels => _panels.Count > 0;
+
         private static bool IsBuildingInteractionBlocked =>
             Time.timeScale <= 0f ||
             PauseMenu.IsMenuOpen ||

@@ -83,7 +83,8 @@ namespace BrateRex.UI
         {
             BuildingSkillPanelGroup.Unregister(this);
 
-            if (_pointerPositionAction != null && _pointerPositionAction.action != null)
+            // Действия общие для всех зданий: выключаем их, только когда не осталось ни одного.
+            if (_pointerPositionAction != null && _pointerPositionAction.action != null && !BuildingSkillPanelGroup.HasPanels)
             {
                 _pointerPositionAction.action.Disable();
             }
@@ -91,7 +92,11 @@ namespace BrateRex.UI
             if (_clickAction != null && _clickAction.action != null)
             {
                 _clickAction.action.performed -= HandleClick;
-                _clickAction.action.Disable();
+
+                if (!BuildingSkillPanelGroup.HasPanels)
+                {
+                    _clickAction.action.Disable();
+                }
             }
 
             KillTweensOnPanel();
