@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrateRex.Loot;
 
 namespace BrateRex.Loot
 {

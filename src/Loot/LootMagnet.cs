@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
-using BrateRex.Loot;
 
 namespace BrateRex.Loot
 {
@@ -114,26 +113,23 @@ namespace BrateRex.Loot
         /// </summary>
         private void TryCollectFromRegistry(Vector2 mouseWorld)
         {
-            float halfX = _pickupExtentX;
-            float halfY = _pickupExtentY;
-
-            float minX = mouseWorld.x - halfX;
-            float maxX = mouseWorld.x + halfX;
-            float minY = mouseWorld.y - halfY;
-            float maxY = mouseWorld.y + halfY;
+            float minX = mouseWorld.x - _pickupExtentX;
+            float maxX = mouseWorld.x + _pickupExtentX;
+            float minY = mouseWorld.y - _pickupExtentY;
+            float maxY = mouseWorld.y + _pickupExtentY;
 
             var idle = LootIdleRegistry.Idle;
             for (int i = 0; i < idle.Count; i++)
             {
-                LootCollectible monetCollectible = idle[i];
-                if (monetCollectible == null || !monetCollectible.IsIdle)
+                LootCollectible collectible = idle[i];
+                if (collectible == null || !collectible.IsIdle)
                     continue;
 
-                Vector3 p = monetCollectible.transform.position;
+                Vector3 p = collectible.transform.position;
                 if (p.x < minX || p.x > maxX || p.y < minY || p.y > maxY)
                     continue;
 
-                TryStartFlight(monetCollectible);
+                TryStartFlight(collectible);
             }
         }
 
