@@ -137,8 +137,7 @@ namespace BrateRex.Upgrades
             _currentLevel++;
             CheckMaxLevel();
 
-            PlayerDragon dragon = ServiceLocator.Get<PlayerDragon>();
-            dragon?.ApplyStatUpgrade(_track, row.Value);
+            ServiceLocator.Get<PlayerDragon>()?.ApplyStatUpgrade(_track, row.Value);
 
             UpdateUI();
         }

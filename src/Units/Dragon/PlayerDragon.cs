@@ -51,7 +51,7 @@ namespace BrateRex.Units.Dragon
         /// иначе fallback на <see cref="HitFlashAnimator"/>.
         /// </summary>
         public IUnitAnimator Animator => _dragonAnimator != null
-            ? (IUnitAnimator)_dragonAnimator
+            ? _dragonAnimator
             : _hitFlashAnimator;
 
         private void Awake()
@@ -126,8 +126,7 @@ namespace BrateRex.Units.Dragon
         /// <summary>Включает/выключает огонь дракона (например после покупки разблокировки).</summary>
         public void SetFireAttackEnabled(bool enabled)
         {
-            CombatManager combatManager = ServiceLocator.Get<CombatManager>();
-            combatManager?.SetFireAttackEnabled(enabled);
+            ServiceLocator.Get<CombatManager>()?.SetFireAttackEnabled(enabled);
         }
 
         private void CacheComponents()

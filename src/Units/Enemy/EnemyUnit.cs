@@ -76,8 +76,7 @@ namespace BrateRex.Units.Enemy
             _health.Initialize(stats);
 
             float dragonX = ResolveDragonX();
-            float scatter = definition.AttackRangeScatter;
-            float absoluteAttackDistance = stats.AttackRange - UnityEngine.Random.Range(0f, scatter);
+            float absoluteAttackDistance = stats.AttackRange - UnityEngine.Random.Range(0f, definition.AttackRangeScatter);
             float relativeAttackDistance = CombatRangeUtility.ToRelative(absoluteAttackDistance, dragonX);
             _agent.Configure(stats, definition.MoveSpeed, relativeAttackDistance);
 
