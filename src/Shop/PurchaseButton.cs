@@ -9,7 +9,7 @@ using UnityEngine.UI;
 namespace BrateRex.Shop
 {
     /// <summary>
-    /// Кнопка покупки открытая другие кнопки (напр. огонь дракона).
+    /// Кнопка покупки, открывающая другие кнопки (напр. огонь дракона).
     /// </summary>
     public sealed class PurchaseButton : MonoBehaviour
     {

@@ -81,10 +81,10 @@ namespace BrateRex.Spawning
             }
 
             if (_gameController != null)
-        {
-            _gameController.GameOver -= HandleGameplayStopped;
-            _gameController.EndingStarted -= HandleGameplayStopped;
-        }
+            {
+                _gameController.GameOver -= HandleGameplayStopped;
+                _gameController.EndingStarted -= HandleGameplayStopped;
+            }
         }
 
         private void BindGameController()
